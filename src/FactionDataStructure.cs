@@ -5,7 +5,7 @@ using UnityEngine;
 /// 势力部门信息
 /// </summary>
 [System.Serializable]
-public class FactionDepartment
+public partial class FactionDepartment
 {
     public string departmentName;
     public string description;
@@ -17,15 +17,10 @@ public class FactionDepartment
 /// 势力职位信息
 /// </summary>
 [System.Serializable]
-public class FactionPosition
+public partial class FactionPosition
 {
     public string positionName;
     public string description;
-    /// <summary>
-    /// Same 1–10 scale as FactionRole.rank, but with no Range attribute, so nothing limits the
-    /// value.
-    /// </summary>
-    public int rank;  // 1-10，10为最高级
     public List<string> responsibilities = new List<string>();
     public List<string> permissions = new List<string>();
 }

@@ -4,18 +4,13 @@ using System.Collections.Generic;
 /// <summary>
 /// 派系组织的职位信息
 /// </summary>
-[System.Serializable]
-public class FactionPosition
+public partial class FactionPosition
 {
-    public string positionName;
-    public string description;
     /// <summary>
     /// No limit is set on rank; the description just prints it.
     /// </summary>
     public int rank = 1; // 职位等级
-    public List<string> responsibilities = new List<string>(); // 职责
     public List<string> requiredQualifications = new List<string>(); // 必要资质
-    public List<string> permissions = new List<string>(); // 权限
 
     /// <summary>
     /// 获取职位详情描述
@@ -30,14 +25,8 @@ public class FactionPosition
 /// <summary>
 /// 派系组织的部门或组织单位
 /// </summary>
-[System.Serializable]
-public class FactionDepartment
+public partial class FactionDepartment
 {
-    public string departmentName;
-    public string description;
-    public List<FactionPosition> positions = new List<FactionPosition>();
-    public List<string> functions = new List<string>(); // 职能
-
     /// <summary>
     /// 获取部门详情描述
     /// </summary>
