@@ -20,13 +20,18 @@ public class ChapterEndingNode : GameFlowNode
     public string flagMetD = "MetD";
     public string flagFoundSafeHouse = "FoundSafeHouse";
 
+    [Input]
     public NodePort input; // Flow input
     
     // Outputs correspond to Ending 1-4
     [Header("Outputs")]
+    [Output]
     public NodePort ending1;
+    [Output]
     public NodePort ending2;
+    [Output]
     public NodePort ending3;
+    [Output]
     public NodePort ending4;
 
     public override Color GetNodeColor()

@@ -34,7 +34,9 @@ public class FlowConditionNode : GameFlowBaseNode
     public CompareOp operation;
 
     // Output Ports
+    [Output]
     public Empty pass;
+    [Output]
     public Empty fail;
 
     public override GameFlowBaseNode GetNextNode()

@@ -12,7 +12,9 @@ public abstract class GameFlowBaseNode : Node
     {
     }
 
+    [Input]
     public Empty entry;
+    [Output]
     public Empty exit;
 
     /// <summary>

@@ -5,6 +5,7 @@ using XNode;
 [System.Serializable]
 public class OptionNode : XNode.Node
 {
+	[Input]
 	public Nothing before;
 
 	[HideInInspector]

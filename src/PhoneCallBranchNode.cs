@@ -11,6 +11,7 @@ using XNode;
 public class PhoneCallBranchNode : GameFlowBaseNode
 {
     [Tooltip("List of Character IDs to wait for. Ports will be named 'branches 0', 'branches 1', etc.")]
+    [Output(dynamicPortList = true)]
     public List<string> branches;
 
     [Tooltip("Wait indefinitely until one of the valid numbers is called?")]

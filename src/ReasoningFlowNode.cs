@@ -5,8 +5,11 @@ using System;
 [CreateNodeMenu("流程节点/开启推理")]
 public class ReasoningFlowNode : GameFlowNode
 {
+    [Input]
     public Nothing input;
+    [Output]
     public Nothing onSuccess;
+    [Output]
     public Nothing onFail;
 
     public ReasoningPuzzleSO puzzleData;

@@ -8,6 +8,7 @@ public abstract class BaseTaskNode : Node
 {
     [Input(backingValue = ShowBackingValue.Never)] 
     public BaseTaskNode entry;
+    [Output]
     public BaseTaskNode exit;
 
     public BaseTaskNode GetNextNode()
