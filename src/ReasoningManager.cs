@@ -257,17 +257,20 @@ public class ReasoningManager : MonoBehaviour
     {
         if (currentPuzzle == null || nodeA == null || nodeB == null) return null;
         
-        // Direct combination support for Drag & Drop (Legacy/Simple Mode)
-        // Focused on Clue + Clue for now as per original design
-        if (nodeA is ClueDataSO clueA && nodeB is ClueDataSO clueB)
+        // Direct combination for the match button: the pair is matched by the slots' rule, with
+        // clues and items apart, so clue + clue and clue + item both work
+        var pairClues = new List<ClueDataSO>();
+        var pairItems = new List<InventoryDataSO>();
+        foreach (var node in new[] { nodeA, nodeB })
         {
-            foreach (var combo in currentPuzzle.combinations)
+            if (node is ClueDataSO c) pairClues.Add(c);
+            else if (node is InventoryDataSO i) pairItems.Add(i);
+        }
+        foreach (var combo in currentPuzzle.combinations)
+        {
+            if (IsCombinationMatch(combo, pairClues, pairItems))
             {
-                // Check generic inputs (items are empty usually)
-                if (combo.inputs.Count == 2 && combo.inputs.Contains(clueA) && combo.inputs.Contains(clueB))
-                {
-                    return ExecuteCombination(combo);
-                }
+                return ExecuteCombination(combo);
             }
         }
         
