@@ -41,8 +41,7 @@ public class ConditionEvaluator : MonoBehaviour
                 return gameStateManager.CheckFlag(condition.variableName, condition.boolValue);
 
             case ConditionType.Item:
-                // 暂未实现物品系统
-                return false;
+                return InventorySystem.Instance != null && InventorySystem.Instance.HasItem(condition.variableName) == condition.boolValue;
 
             case ConditionType.Clue:
                 // A missing ClueManager fails the condition even when boolValue is false.

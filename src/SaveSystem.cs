@@ -38,8 +38,6 @@ public class SaveSystem : MonoBehaviour
     // 保存游戏
     public void SaveGame(int slot)
     {
-        // Only the save time is collected, so a save has empty flags, inventory and clues and no
-        // scene.
         GameSaveData saveData = CollectGameData();
         
         string savePath = GetSaveFilePath(slot);
@@ -104,6 +102,15 @@ public class SaveSystem : MonoBehaviour
             saveTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss")
         };
         
+        // The same state that ApplyGameData restores
+        GameManager gm = GameManager.Instance;
+        if (gm == null) return data;
+        data.gameFlags = new System.Collections.Generic.Dictionary<string, bool>(gm.gameFlags);
+        data.gameVariables = new System.Collections.Generic.Dictionary<string, int>(gm.gameVariables);
+        data.currentScene = gm.GetCurrentScene().ToString();
+        if (gm.characterManager != null) data.characterStates = gm.characterManager.SaveCharacterStates();
+        if (gm.inventorySystem != null) data.inventoryItemIds = gm.inventorySystem.GetAllItems().ConvertAll(item => item.itemId);
+        if (gm.clueManager != null) data.foundClueIds = gm.clueManager.GetAllFoundClues().ConvertAll(clue => clue.clueData.clueId);
         return data;
     }
     
