@@ -12,9 +12,11 @@ public static class Program
 {
     private static bool ended;
     private static bool waitingForCall;
+    private static SayDialog say;
 
     public static void Main()
     {
+        ended = waitingForCall = false;
         Application.logMessageReceived += (message, stack, type) =>
         {
             if (message.StartsWith("GAME OVER") || message.StartsWith("Game Flow Reached End")) ended = true;
@@ -23,12 +25,9 @@ public static class Program
         };
 
         // The dialogs of the scene; what they show is printed, as nothing is drawn.
-        SayDialog say = new GameObject("SayDialog").AddComponent<SayDialog>();
+        say = new GameObject("SayDialog").AddComponent<SayDialog>();
         MenuDialog menu = new GameObject("MenuDialog").AddComponent<MenuDialog>();
-        WriterSignals.OnWriterState += (writer, state) =>
-        {
-            if (state == WriterState.End) Console.WriteLine($"  {say.NameText}: {say.StoryText}");
-        };
+        WriterSignals.OnWriterState += ShowLine;
 
         var managers = new GameObject("Managers");
         managers.SetActive(false);
@@ -73,6 +72,12 @@ public static class Program
             else if (int.TryParse(input, out int pick) && pick >= 1 && pick <= options.Length) options[pick - 1].onClick.Invoke();
             else Engine.Click();
         }
+        WriterSignals.OnWriterState -= ShowLine;
+    }
+
+    private static void ShowLine(Writer writer, WriterState state)
+    {
+        if (state == WriterState.End) Console.WriteLine($"  {say.NameText}: {say.StoryText}");
     }
 
     // Start → Chapter → Dialogue → wait for a call → condition on a flag → Ending.
