@@ -21,7 +21,6 @@ namespace UnityEngine
             public object wait;
             public int frame;
             public double until;
-            public Coroutine handle = new Coroutine();
         }
 
         internal class Timer
@@ -240,7 +239,7 @@ namespace UnityEngine
             routine.stack.Push(enumerator);
             routines.Add(routine);
             Step(routine);
-            return routine.handle;
+            return new Coroutine();
         }
 
         private static bool Ready(Routine r)
@@ -251,7 +250,6 @@ namespace UnityEngine
                 case WaitForSeconds _: return clock >= r.until;
                 case WaitForSecondsRealtime _: return realClock >= r.until;
                 case AsyncOperation op: return op.isDone;
-                case Coroutine c: return c.done;
                 default: return true;
             }
         }
@@ -280,7 +278,6 @@ namespace UnityEngine
                 return;
             }
             routines.Remove(r);
-            r.handle.done = true;
         }
 
         internal static void LoadNow(string sceneName)
@@ -291,8 +288,6 @@ namespace UnityEngine
             scenes.Find(s => s.name == sceneName).build?.Invoke();
             SceneManagement.SceneManager.RaiseLoaded();
         }
-
-        internal static int BuildIndex(string sceneName) => scenes.FindIndex(s => s.name == sceneName);
 
         internal static string DataPath()
         {
@@ -484,10 +479,7 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public class Coroutine : YieldInstruction
-    {
-        internal bool done;
-    }
+    public class Coroutine : YieldInstruction { }
 
     public sealed class WaitForSeconds : YieldInstruction
     {

@@ -71,8 +71,6 @@ namespace UnityEngine
         [NonSerialized] internal bool isPrefab;
         [NonSerialized] internal bool keepOnLoad;
 
-        public GameObject() : this("New Game Object") { }
-
         public GameObject(string name, params Type[] components) : this(name, false)
         {
             Engine.roots.Add(transform);
@@ -88,7 +86,6 @@ namespace UnityEngine
         }
 
         public Transform transform { get; internal set; }
-        public GameObject gameObject => this;
         public bool activeSelf => activeFlag;
         public bool activeInHierarchy => activeFlag && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
 

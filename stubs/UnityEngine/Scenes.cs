@@ -4,19 +4,18 @@ using UnityEngine.Events;
 
 namespace UnityEngine.SceneManagement
 {
-    public enum LoadSceneMode { Single, Additive }
+    public enum LoadSceneMode { Single }
 
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager
     {
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
 
-        public static Scene GetActiveScene() => new Scene { name = Engine.activeScene, buildIndex = Engine.BuildIndex(Engine.activeScene) };
+        public static Scene GetActiveScene() => new Scene { name = Engine.activeScene };
 
         // As in Unity, the scene loads at the start of the next frame.
         public static void LoadScene(string sceneName) => Engine.pendingLoads.Add(sceneName);
