@@ -46,6 +46,7 @@ namespace UnityEngine
         internal static float deltaTime, unscaledDeltaTime, timeScale = 1f;
         internal static int frameCount;
         internal static bool mouseDown;
+        private static bool madeDataPath;
         internal static Vector2 scrollDelta;
 
         public static Vector3 mousePosition;
@@ -135,6 +136,8 @@ namespace UnityEngine
             mouseDown = false;
             scrollDelta = Vector2.zero;
             mousePosition = Vector3.zero;
+            if (madeDataPath && Directory.Exists(persistentDataPath)) Directory.Delete(persistentDataPath, true);
+            madeDataPath = false;
             persistentDataPath = null;
             SceneManagement.SceneManager.ClearEvents();
             Application.ClearEvents();
@@ -295,6 +298,7 @@ namespace UnityEngine
             {
                 persistentDataPath = Path.Combine(Path.GetTempPath(), "game-data-" + Guid.NewGuid().ToString("N"));
                 Directory.CreateDirectory(persistentDataPath);
+                madeDataPath = true;
             }
             return persistentDataPath;
         }
