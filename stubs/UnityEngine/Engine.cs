@@ -194,7 +194,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour b && b.awoken && b.enabled && !b.destroyed)
                 {
-                    routines.RemoveAll(r => ReferenceEquals(r.owner, b));
+                    b.StopAllCoroutines();
                     Call(b, "OnDisable");
                 }
             }
@@ -215,7 +215,7 @@ namespace UnityEngine
             {
                 if (c is MonoBehaviour b)
                 {
-                    routines.RemoveAll(r => ReferenceEquals(r.owner, b));
+                    b.StopAllCoroutines();
                     if (b.awoken && b.enabled && c.gameObject.activeInHierarchy && c.gameObject.InScene) Call(b, "OnDisable");
                 }
                 c.gameObject.components.Remove(c);
