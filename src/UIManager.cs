@@ -78,6 +78,8 @@ public class UIManager : MonoBehaviour
                 panels.Add(newPanel);
                 panelDict[panelName] = panel;
                 panel.SetActive(show);
+                if (panelName == GlobalEnums.UIPanelName.PausePanel)
+                    Time.timeScale = show ? 0 : 1;
             }
             else
             {

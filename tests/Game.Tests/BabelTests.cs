@@ -130,7 +130,8 @@ public class BabelTests : EngineTest
         Engine.Frame();
         Assert.True(puzzle.isSolved);
         Assert.Contains("Babel Puzzle Solved!", logs);
-        AssertLine(lines, 4, ins[2], mids[2], Color.cyan);
+        AssertLine(lines, 4, ins[2], mids[2], puzzle.solvedColor);
+        Assert.All(lines.Cast<Transform>(), t => Assert.Equal(puzzle.solvedColor, t.GetComponent<Image>().color));
 
         Vector3 lineAt = lines.GetChild(0).position;
         middle.localRotation = Quaternion.Euler(0, 0, 30);
@@ -138,7 +139,7 @@ public class BabelTests : EngineTest
         Engine.Frames(2);
         Assert.All(lines.Cast<Transform>(), t => Assert.True(t.gameObject.activeSelf));
         Assert.Equal(lineAt, lines.GetChild(0).position);
-        Assert.Equal(Color.cyan, lines.GetChild(2).GetComponent<Image>().color);
+        Assert.Equal(puzzle.solvedColor, lines.GetChild(2).GetComponent<Image>().color);
         Assert.Single(logs, "Babel Puzzle Solved!");
     }
 

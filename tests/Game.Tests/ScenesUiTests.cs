@@ -84,8 +84,9 @@ public class ScenesUiTests : EngineTest
     [Fact]
     public void UiManagerShowsRegisteredOrFoundPanelsPausesTimeAndWarnsOnMissingOnes()
     {
-        GameObject pause = Inactive("PausePanel");
-        UIManager ui = Ui(pause);
+        // The pause panel is not registered: it is found by name, and still pauses.
+        var pause = new GameObject("PausePanel");
+        UIManager ui = Ui();
 
         ui.ShowUIPanel(PanelName.PausePanel, true);
         Assert.True(pause.activeSelf);

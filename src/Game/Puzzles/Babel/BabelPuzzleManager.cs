@@ -76,8 +76,7 @@ namespace Game.Puzzles.Babel
 
         void Update()
         {
-            // Once solved, lines are no longer updated, so the solvedColor branch below is never
-            // reached from here.
+            // Once solved, the lines were drawn once more in solvedColor and no longer change.
             if (isSolved) return;
             
             CheckAlignmentAndDrawLines();
@@ -207,6 +206,7 @@ namespace Game.Puzzles.Babel
         {
             isSolved = true;
             Debug.Log("Babel Puzzle Solved!");
+            CheckAlignmentAndDrawLines();
         }
     }
 }
