@@ -73,10 +73,10 @@ public class CharacterDataSO : ScriptableObject
     {
         switch (expression.ToLower())
         {
-            case "happy": return happyPortrait ?? defaultPortrait;
-            case "angry": return angryPortrait ?? defaultPortrait;
-            case "sad": return sadPortrait ?? defaultPortrait;
-            case "surprised": return surprisedPortrait ?? defaultPortrait;
+            case "happy": return happyPortrait != null ? happyPortrait : defaultPortrait;
+            case "angry": return angryPortrait != null ? angryPortrait : defaultPortrait;
+            case "sad": return sadPortrait != null ? sadPortrait : defaultPortrait;
+            case "surprised": return surprisedPortrait != null ? surprisedPortrait : defaultPortrait;
             case "normal": 
             default: return defaultPortrait;
         }

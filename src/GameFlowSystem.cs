@@ -20,7 +20,7 @@ public class ChapterNode : GameFlowBaseNode
     public string chapterDescription;
     
     /// <summary>
-    /// OnExecute does not read this field or startTime.
+    /// When set, entering the chapter sets the time to startTime.
     /// </summary>
     public bool setTimeOnEnter;
     public GlobalEnums.TimePeriod startTime;
@@ -33,6 +33,7 @@ public class ChapterNode : GameFlowBaseNode
             GameManager.Instance.SetDateString(chapterData.timeDisplay);
             GameManager.Instance.currentChapter = chapterData; // Update current chapter reference
         }
+        if (setTimeOnEnter && GameManager.Instance != null) GameManager.Instance.SetTime(startTime);
         
         return true; 
     }

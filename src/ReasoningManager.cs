@@ -75,10 +75,10 @@ public class ReasoningManager : MonoBehaviour
         if (!availableNodes.Contains(node))
         {
             availableNodes.Add(node);
-            if (!itemStocks.ContainsKey(node))
+            if (!itemStocks.ContainsKey(node) || itemStocks[node] <= 0)
             {
-                // A new clue starts at its initialStock, or at 1 when that is zero or negative;
-                // adding it again adds one.
+                // A new or used-up clue starts at its initialStock, or at 1 when that is zero or
+                // negative; adding it again adds one.
                 itemStocks[node] = node.initialStock > 0 ? node.initialStock : 1;
             }
         }
@@ -101,7 +101,7 @@ public class ReasoningManager : MonoBehaviour
         if (!availableInventory.Contains(item))
         {
             availableInventory.Add(item);
-            if (!inventoryStocks.ContainsKey(item))
+            if (!inventoryStocks.ContainsKey(item) || inventoryStocks[item] <= 0)
             {
                 // Same stock rule as clues: initialStock, or 1 when it is not positive, then +1
                 // for each further add.
@@ -290,8 +290,8 @@ public class ReasoningManager : MonoBehaviour
         {
             foreach (var input in combo.inputs)
             {
-                // Stock drops by one per use; at zero the entry leaves the pool but keeps its zero
-                // stock entry, so a later add puts it back at stock 1.
+                // Stock drops by one per use; at zero the entry leaves the pool, and a later add
+                // starts its stock afresh.
                 if (input.isConsumable) 
                 {
                     if (itemStocks.ContainsKey(input))

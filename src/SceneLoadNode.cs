@@ -4,8 +4,8 @@ using XNode;
 using System.Collections;
 
 /// <summary>
-/// Loads a scene and, when waitForLoad is set, holds the flow until any scene finishes loading,
-/// plus the delay.
+/// Loads a scene and, when waitForLoad is set and a load was started, holds the flow until any
+/// scene finishes loading, plus the delay.
 /// </summary>
 [Node.CreateNodeMenu("Game Flow/Load Scene")]
 public class SceneLoadNode : GameFlowBaseNode
@@ -24,12 +24,10 @@ public class SceneLoadNode : GameFlowBaseNode
         
         if (GameManager.Instance != null)
         {
-            // With no GameManager nothing is loaded, yet the node still waits for a sceneLoaded
-            // event.
             GameManager.Instance.LoadScene(sceneName);
         }
 
-        if (waitForLoad)
+        if (waitForLoad && GameManager.Instance != null)
         {
             // Subscribe to scene load event
             SceneManager.sceneLoaded += OnSceneLoaded;

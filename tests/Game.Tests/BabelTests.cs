@@ -284,6 +284,6 @@ public class BabelTests : EngineTest
 
         line.Setup(b, a, true);
         Near(new Vector3(-0.6f, -0.8f, 0), rect.rotation * new Vector3(1, 0, 0));
-        Assert.Equal(line.highlightColor, line.GetComponent<Image>().color);
+        Assert.Equal(line.matchedColor, line.GetComponent<Image>().color);
     }
 }

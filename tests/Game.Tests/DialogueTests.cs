@@ -164,6 +164,7 @@ public class DialogueTests : EngineTest
         SayDialog say = Dialogs(out MenuDialog menu, history);
         var chat = say.gameObject.AddComponent<ChatDialogueHelper>();
         chat.historyContent = history;
+        chat.isRightUIList = true;
         chat.chatBubblePrefab = Bubble("Bubble", "NameText", "StoryText");
         SayDialog other = Dialogs(out _);
 
@@ -190,11 +191,12 @@ public class DialogueTests : EngineTest
         ClickOn();
         chat.chatBubblePrefab = Bubble("Plain", "Label");
         Choose(menu, "Yes");
-        Assert.Equal(3, history.childCount);
-        Transform mine = history.GetChild(1);
+        Assert.Equal(4, history.childCount);
+        Assert.Equal("Bob: Hi", history.GetChild(1).GetComponentInChildren<Text>().text);
+        Transform mine = history.GetChild(2);
         Assert.Equal("Me: Yes", mine.GetComponentInChildren<Text>().text);
         Assert.Equal("Me", mine.GetComponent<DraggableDialogueItem>().speakerName);
-        Assert.Same(say.transform, history.GetChild(2));
+        Assert.Same(say.transform, history.GetChild(3));
 
         chat.ClearHistory();
         Assert.Equal(1, history.childCount);

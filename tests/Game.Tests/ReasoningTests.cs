@@ -142,6 +142,15 @@ public class ReasoningTests : EngineTest
         rm.AddNodeToSlot(key);
         Assert.Equal(new[] { b, d, final, mid }, rm.GetAvailableNodes());
         Assert.Equal(1, solved);
+
+        // Used up and added again, each starts its stock afresh.
+        rm.AddNodeToAvailable(a);
+        rm.AddInventoryToAvailable(key);
+        rm.AddInventoryToAvailable(key);
+        rm.AddNodeToSlot(a);
+        rm.AddNodeToSlot(key);
+        Assert.Contains(a, rm.GetAvailableNodes());
+        Assert.Contains(key, rm.GetAvailableInventory());
     }
 
     [Fact]
@@ -275,13 +284,16 @@ public class ReasoningTests : EngineTest
         Engine.Frame();
         Assert.Equal(1f, list.ScrollIndex, 3);
         Near(0, 0, list.transform.GetChild(2));
-        Engine.Scroll(2);
+        Engine.Scroll(-1);
         Engine.Frame();
-        Assert.Equal(2f, list.ScrollIndex, 3);
+        Assert.Equal(0f, list.ScrollIndex, 3);
+        Engine.Scroll(1);
+        Engine.Frame();
+        Assert.Equal(1f, list.ScrollIndex, 3);
         scroller.loopScroll = false;
         Engine.Scroll(-5);
         Engine.Frame();
-        Assert.Equal(2f, list.ScrollIndex, 3);
+        Assert.Equal(1f, list.ScrollIndex, 3);
 
         Time.timeScale = 0;
         CascadeAnimation cascade = Make<CascadeAnimation>("Cascade", c => { Child<Image>(c.transform, "A"); Child<Image>(c.transform, "B"); c.animationDuration = 0.2f; });

@@ -68,7 +68,7 @@ namespace Game.Puzzles.Babel
             canvasGroup.blocksRaycasts = true;
 
             // 归位：仍在 Canvas 顶层时返回原父物体
-            if (transform.parent == canvas.transform)
+            if (canvas != null && transform.parent == canvas.transform)
             {
                 // worldPositionStays false lets the list layout place it again instead of keeping
                 // the drop point.

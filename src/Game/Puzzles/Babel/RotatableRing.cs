@@ -130,6 +130,8 @@ namespace Game.Puzzles.Babel
             }
 
             targetAngle += addAngle;
+            // The last drag step's speed carries on as inertia once released without snapping.
+            if (Time.deltaTime > 0) angularVelocity = addAngle / Time.deltaTime;
             currentAngle = targetAngle; // 立即响应拖拽
             rectTransform.localRotation = Quaternion.Euler(0, 0, currentAngle);
             

@@ -50,7 +50,7 @@ namespace Game.Puzzles.Babel {
 
             // 设置初始颜色状态
             if (isMatched) {
-                lineImage.color = highlightColor;
+                lineImage.color = matchedColor;
             } else {
                 lineImage.color = defaultColor;
             }

@@ -29,8 +29,8 @@ namespace Game.UI.Dialogue
         // Pending history data to wait for player interaction
         private string _pendingHistoryText = "";
         /// <summary>
-        /// A line is only cached when its writer ends and is flushed when the next line starts, so
-        /// the line now on screen is not in the history yet.
+        /// A line is only cached when its writer ends and is flushed when the next line starts or an
+        /// option is picked, so the line now on screen is not in the history yet.
         /// </summary>
         private string _pendingHistoryName = "";
 
@@ -80,6 +80,8 @@ namespace Game.UI.Dialogue
 
         private void OnMenuOptionSelected(string optionText)
         {
+            // The line that asked goes into the history first, as the start of a new line would do.
+            OnWriterState_Managed(writer, WriterState.Start);
             // 玩家选项
             CreateHistoryBubble("Me", optionText);
         }
@@ -130,7 +132,7 @@ namespace Game.UI.Dialogue
             }
 
             // 添加拖拽组件
-            if (newBubble.GetComponent<DraggableDialogueItem>() == null)
+            if (isRightUIList && newBubble.GetComponent<DraggableDialogueItem>() == null)
             {
                 // 添加拖拽组件并保存数据
                 var draggable = newBubble.AddComponent<DraggableDialogueItem>();

@@ -31,8 +31,8 @@ namespace Game.UI.Layout
                  
                  current -= scroll * scrollSpeed * Time.deltaTime;
                  
-                 // Counts all children, active or not.
-                 int total = targetLayout.transform.childCount;
+                 // Counts only the active children, the ones the layout gives a slot.
+                 int total = targetLayout.ActiveItemCount;
                  
                  // Number of items that fit in this scroller's height
                  int maxV = Mathf.FloorToInt(GetComponent<RectTransform>().rect.height / (targetLayout.itemHeight + targetLayout.spacing));
