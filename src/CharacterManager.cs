@@ -285,11 +285,11 @@ public class CharacterManager : MonoBehaviour
     public List<CharacterDataSO> GetCharactersInChapter(int chapterId)
     {
         List<CharacterDataSO> chapterCharacters = new List<CharacterDataSO>();
-        foreach (var m_character in characters.Values)
+        foreach (var character in characters.Values)
         {
-            if (m_character.involvedChapters != null && m_character.involvedChapters.Contains(chapterId))
+            if (character.involvedChapters != null && character.involvedChapters.Contains(chapterId))
             {
-                chapterCharacters.Add(m_character);
+                chapterCharacters.Add(character);
             }
         }
         return chapterCharacters;

@@ -60,9 +60,9 @@ public class GameFlowDebugger : MonoBehaviour
 
             sb.AppendLine("Available Inventory:");
             var items = ReasoningManager.Instance.GetAvailableInventory();
-            foreach (var i in items)
+            foreach (var item in items)
             {
-                sb.AppendLine($" - {i.itemName} (ID: {i.itemId})");
+                sb.AppendLine($" - {item.itemName} (ID: {item.itemId})");
             }
         }
 

@@ -26,7 +26,7 @@ public class ReasoningManager : MonoBehaviour
     private List<object> activeSlots = new List<object>();
 
     // Stock Management
-    private Dictionary<ClueDataSO, int> itemStocks = new Dictionary<ClueDataSO, int>();
+    private Dictionary<ClueDataSO, int> clueStocks = new Dictionary<ClueDataSO, int>();
 
     // Events
     public event ReasoningEvent OnPuzzleStarted;
@@ -75,21 +75,21 @@ public class ReasoningManager : MonoBehaviour
         if (!availableNodes.Contains(node))
         {
             availableNodes.Add(node);
-            if (!itemStocks.ContainsKey(node) || itemStocks[node] <= 0)
+            if (!clueStocks.ContainsKey(node) || clueStocks[node] <= 0)
             {
                 // A new or used-up clue starts at its initialStock, or at 1 when that is zero or
                 // negative; adding it again adds one.
-                itemStocks[node] = node.initialStock > 0 ? node.initialStock : 1;
+                clueStocks[node] = node.initialStock > 0 ? node.initialStock : 1;
             }
         }
-        else if (itemStocks.ContainsKey(node))
+        else if (clueStocks.ContainsKey(node))
         {
-            itemStocks[node]++;
+            clueStocks[node]++;
         }
         else
         {
              // Should not happen if contained but logic ensures consistency usually.
-             itemStocks[node] = 1;
+             clueStocks[node] = 1;
         }
         OnStateUpdated?.Invoke();
     }
@@ -294,10 +294,10 @@ public class ReasoningManager : MonoBehaviour
                 // starts its stock afresh.
                 if (input.isConsumable) 
                 {
-                    if (itemStocks.ContainsKey(input))
+                    if (clueStocks.ContainsKey(input))
                     {
-                        itemStocks[input]--;
-                        if (itemStocks[input] <= 0)
+                        clueStocks[input]--;
+                        if (clueStocks[input] <= 0)
                         {
                             availableNodes.Remove(input);
                         }

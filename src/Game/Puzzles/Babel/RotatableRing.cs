@@ -110,7 +110,7 @@ namespace Game.Puzzles.Babel
             Vector2 currentLocal;
             RectTransformUtility.ScreenPointToLocalPointInRectangle(parentRect, eventData.position, eventData.pressEventCamera, out currentLocal);
             var currentDelta = currentLocal - center;
-            float currAngle = Mathf.Atan2(currentDelta.y, currentDelta.x) * Mathf.Rad2Deg;
+            float pointerAngle = Mathf.Atan2(currentDelta.y, currentDelta.x) * Mathf.Rad2Deg;
 
             Vector2 prevLocal;
             // The previous pointer point is rebuilt from the delta, so each call adds only this
@@ -120,7 +120,7 @@ namespace Game.Puzzles.Babel
             float prevAngle = Mathf.Atan2(prevDelta.y, prevDelta.x) * Mathf.Rad2Deg;
             
             // DeltaAngle keeps the step within ±180 across the ±180 seam of Atan2.
-            float addAngle = Mathf.DeltaAngle(prevAngle, currAngle);
+            float addAngle = Mathf.DeltaAngle(prevAngle, pointerAngle);
             
             // 处理逆时针限制逻辑 (2D Z轴: 逆时针 = 正角度变化)
             if (allowCounterClockwiseOnly)

@@ -47,7 +47,7 @@ namespace Game.UI.Dialogue
         void OnEnable()
         {
             // 在 OnDisable 中取消订阅，避免全局事件在卸载后残留
-            WriterSignals.OnWriterState += OnWriterState_Managed;
+            WriterSignals.OnWriterState += OnWriterState;
             
             // 监听菜单选项
             MenuDialog.OnOptionSelected += OnMenuOptionSelected;
@@ -55,7 +55,7 @@ namespace Game.UI.Dialogue
 
         void OnDisable()
         {
-            WriterSignals.OnWriterState -= OnWriterState_Managed;
+            WriterSignals.OnWriterState -= OnWriterState;
             MenuDialog.OnOptionSelected -= OnMenuOptionSelected;
         }
 
@@ -81,7 +81,7 @@ namespace Game.UI.Dialogue
         private void OnMenuOptionSelected(string optionText)
         {
             // The line that asked goes into the history first, as the start of a new line would do.
-            OnWriterState_Managed(writer, WriterState.Start);
+            OnWriterState(writer, WriterState.Start);
             // 玩家选项
             CreateHistoryBubble("Me", optionText);
         }
@@ -89,7 +89,7 @@ namespace Game.UI.Dialogue
         /// <summary>
         /// Fungus Writer 状态回调
         /// </summary>
-        private void OnWriterState_Managed(Writer writer, WriterState writerState)
+        private void OnWriterState(Writer writer, WriterState writerState)
         {
             // 过滤：只处理属于本对话物体的writer
             if (writer != this.writer) return;

@@ -35,12 +35,12 @@ namespace Game.UI.Layout
                  int total = targetLayout.ActiveItemCount;
                  
                  // Number of items that fit in this scroller's height
-                 int maxV = Mathf.FloorToInt(GetComponent<RectTransform>().rect.height / (targetLayout.itemHeight + targetLayout.spacing));
-                 float maxScroll = Mathf.Max(0, total - maxV);
+                 int visibleCount = Mathf.FloorToInt(GetComponent<RectTransform>().rect.height / (targetLayout.itemHeight + targetLayout.spacing));
+                 float maxScroll = Mathf.Max(0, total - visibleCount);
                  
                  // Looping jumps to the opposite end the moment the index leaves the range, rather
                  // than scrolling smoothly around.
-                 if (loopScroll && total > maxV)
+                 if (loopScroll && total > visibleCount)
                  {
                      if (current < 0)
                      {

@@ -62,8 +62,8 @@ namespace Game.UI.Layout
         public void UpdateLayoutPositions()
         {
             int childCount = transform.childCount;
-            int activeCount = 0;
-            // Counted up front so spacing is known before any child is placed; activeCount below
+            int slotIndex = 0;
+            // Counted up front so spacing is known before any child is placed; slotIndex below
             // is the running slot index.
             int activeCountNow = GetActiveItemCount();
 
@@ -116,10 +116,10 @@ namespace Game.UI.Layout
                 
                 // The slot index is the count of active items placed so far, not the sibling
                 // index, minus the scroll offset.
-                Vector2 pos = CalculatePosition(activeCount - currentScrollIndex, startOffset);
+                Vector2 pos = CalculatePosition(slotIndex - currentScrollIndex, startOffset);
                 rt.anchoredPosition = pos;
                 rt.localRotation = Quaternion.identity;
-                activeCount++;
+                slotIndex++;
             }
         }
 

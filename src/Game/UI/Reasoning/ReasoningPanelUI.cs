@@ -50,8 +50,8 @@ namespace Game.UI.Reasoning
         private List<ReasoningSlotUI> clueSlotInstances = new List<ReasoningSlotUI>();
         private List<ReasoningSlotUI> inventorySlotInstances = new List<ReasoningSlotUI>();
         
-        private VerticalListLayout clueCurvedLayout;
-        private VerticalListLayout inventoryCurvedLayout;
+        private VerticalListLayout clueListLayout;
+        private VerticalListLayout inventoryListLayout;
 
         // Current Match Candidates
         private object currentMatchClue;
@@ -93,10 +93,10 @@ namespace Game.UI.Reasoning
             }
 
             if (clueListRoot != null) 
-                clueCurvedLayout = clueListRoot.GetComponent<VerticalListLayout>();
+                clueListLayout = clueListRoot.GetComponent<VerticalListLayout>();
             
             if (inventoryListRoot != null) 
-                inventoryCurvedLayout = inventoryListRoot.GetComponent<VerticalListLayout>();
+                inventoryListLayout = inventoryListRoot.GetComponent<VerticalListLayout>();
 
             if (actionButton != null) actionButton.onClick.AddListener(OnActionButtonClicked);
             if (matchButton != null) matchButton.onClick.AddListener(OnMatchButtonClicked);
@@ -156,8 +156,8 @@ namespace Game.UI.Reasoning
             UpdateSlotList(items, inventorySlotInstances, inventoryListRoot, activeSlots, inventorySlotPrefab, "Inventory");
 
             // Layout forced update
-            if (clueCurvedLayout != null) clueCurvedLayout.RebuildLayout();
-            if (inventoryCurvedLayout != null) inventoryCurvedLayout.RebuildLayout();
+            if (clueListLayout != null) clueListLayout.RebuildLayout();
+            if (inventoryListLayout != null) inventoryListLayout.RebuildLayout();
 
             // Trigger Cascade
             if (clueCascade != null) clueCascade.PlayAnimation();
@@ -174,18 +174,18 @@ namespace Game.UI.Reasoning
         }
 
         /// <summary>
-        /// Each frame, reads the lock bar height and asks both curved layouts which entry lies
+        /// Each frame, reads the lock bar height and asks both list layouts which entry lies
         /// there; only when both indices are valid for the current data is a match offered.
         /// </summary>
         private void CheckMatchState()
         {
-            if (clueCurvedLayout == null || inventoryCurvedLayout == null) return;
+            if (clueListLayout == null || inventoryListLayout == null) return;
             if (ReasoningManager.Instance == null) return;
 
             // Without a lock bar the check is made at height 0.
             float lockY = lockBar != null ? lockBar.GetCurrentY() : 0f;
-            int cIndex = clueCurvedLayout.GetItemIndexAtPosition(lockY);
-            int iIndex = inventoryCurvedLayout.GetItemIndexAtPosition(lockY);
+            int cIndex = clueListLayout.GetItemIndexAtPosition(lockY);
+            int iIndex = inventoryListLayout.GetItemIndexAtPosition(lockY);
 
             var clues = ReasoningManager.Instance.GetAvailableNodes();
             var items = ReasoningManager.Instance.GetAvailableInventory();
