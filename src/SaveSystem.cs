@@ -123,10 +123,7 @@ public class SaveSystem : MonoBehaviour
         GameManager.Instance.gameFlags = new System.Collections.Generic.Dictionary<string, bool>(data.gameFlags);
         GameManager.Instance.gameVariables = new System.Collections.Generic.Dictionary<string, int>(data.gameVariables);
         
-        GlobalEnums.SceneName currentScene;
-        Enum.TryParse(data.currentScene, out currentScene);
-        
-        // 恢复场景状态
+        // 恢复角色状态
         if (GameManager.Instance.characterManager != null)
         {
             GameManager.Instance.characterManager.LoadCharacterStates(data.characterStates);

@@ -55,9 +55,7 @@ namespace Game.Puzzles.Babel
         {
             if (isLocked) return;
 
-            bool isCurrentlyInteracting = isDragging;
-
-            if (!isCurrentlyInteracting)
+            if (!isDragging)
             {
                 if (snapToGrid)
                 {

@@ -82,8 +82,6 @@ namespace Game.UI.Layout
                     // Example: 1080 high, no padding, 4 items of 100 leaves 680, split into 5 gaps
                     // of 136 each, including one above the first item and one below the last.
                     dynamicSpacing = totalSpacing / (activeCountNow + 1);
-                    
-                    dynamicSpacing = (availableHeight - totalItemHeight) / (activeCountNow + 1);
                 }
                 else
                 {
@@ -116,8 +114,7 @@ namespace Game.UI.Layout
                 
                 // The slot index is the count of active items placed so far, not the sibling
                 // index, minus the scroll offset.
-                Vector2 pos = CalculatePosition(slotIndex - currentScrollIndex, startOffset);
-                rt.anchoredPosition = pos;
+                rt.anchoredPosition = CalculatePosition(slotIndex - currentScrollIndex, startOffset);
                 rt.localRotation = Quaternion.identity;
                 slotIndex++;
             }

@@ -339,9 +339,7 @@ namespace Game.UI.Reasoning
             
             while (currentInstances.Count < itemDataList.Count)
             {
-                GameObject useParams = prefab;
-
-                if (useParams == null)
+                if (prefab == null)
                 {
                      Debug.LogError($"[ReasoningPanelUI] Prefab for {namePrefix} is NULL! Cannot create slot.");
                      // Breaking here leaves fewer slots than data entries; the bind loop below
@@ -349,7 +347,7 @@ namespace Game.UI.Reasoning
                      break;
                 }
 
-                var go = Instantiate(useParams, root);
+                var go = Instantiate(prefab, root);
                 // Instantiated UI can inherit a parent-relative scale; forcing 1 keeps slots
                 // uniform.
                 go.transform.localScale = Vector3.one; // Reset scale to fix squashing issues
