@@ -326,8 +326,8 @@ public class FactionRelationshipSystemSO : ScriptableObject
 
         foreach (FactionType faction in System.Enum.GetValues(typeof(FactionType)))
         {
-            // Skips whichever faction has the value 0.
-            if (faction != 0)
+            // Skips FactionType.None.
+            if (faction != FactionType.None)
             {
                 var relation = GetCharacterFactionRelationship(characterId, faction, chapter);
                 if (relation != null)

@@ -27,7 +27,7 @@ public class ChapterNode : GameFlowBaseNode
 
     public override bool OnExecute()
     {
-        // 1. Setup Time
+        // Setup Time
         if (GameManager.Instance != null && chapterData != null)
         {
             GameManager.Instance.SetDateString(chapterData.timeDisplay);
@@ -305,7 +305,7 @@ public class GameFlowHandler : MonoBehaviour
         // scene.
         if (trust)
         {
-            // Original Flow: Proceed to Reasoning
+            // Continue the original flow
             Debug.Log("[GameFlow] Player chose TRUST. Continuing original flow...");
         }
         else

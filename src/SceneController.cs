@@ -47,7 +47,7 @@ public class SceneController : MonoBehaviour
             // exists; without a GameManager it loads build index 2 directly.
             if (Input.GetKeyDown(KeyCode.KeypadEnter) || Input.GetKeyDown(KeyCode.Return))
             {
-                // Recursion Engine Integration: Use GameManager for navigation
+                // Use GameManager for navigation when present
                 if (GameManager.Instance != null)
                 {
                      // Room index 2 is the HologramView scene, loaded through GameManager.

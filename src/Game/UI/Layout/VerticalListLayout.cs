@@ -67,7 +67,7 @@ namespace Game.UI.Layout
             // is the running slot index.
             int activeCountNow = GetActiveItemCount();
 
-            // 1. Calculate Dynamic Spacing
+            // Calculate Dynamic Spacing
             if (autoDistribute && activeCountNow > 1)
             {
                 float availableHeight = containerHeight - topPadding - bottomPadding;

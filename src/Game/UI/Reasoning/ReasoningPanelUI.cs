@@ -281,7 +281,7 @@ namespace Game.UI.Reasoning
         /// </summary>
         private void OnMatchButtonClicked()
         {
-            // Logic 1: Attempt Combine (Match)
+            // Attempt Combine (Match)
             if (currentMatchClue != null && currentMatchItem != null)
             {
                 var result = ReasoningManager.Instance.TryCombine(currentMatchClue, currentMatchItem);
