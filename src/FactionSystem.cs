@@ -483,7 +483,7 @@ public class FactionHierarchy
         desc += "晋升机制: " + promotionMechanism + "\n\n";
         
         // The features and departments sections are left out entirely when empty, so Citizen
-        // prints only its header lines.
+        // prints no departments.
         if (uniqueFeatures.Count > 0)
         {
             desc += "特色:\n";

@@ -10,7 +10,7 @@ public abstract class GameFlowNode : Node
     // 返回值: 下一个要执行的节点 (或者同步执行流转后返回null)
     public virtual GameFlowNode Execute(Action<GameFlowNode> onComplete = null)
     {
-        // 默认实现：如果没有特殊的耗时操作，直接获取下一个节点并调用回调
+        // 默认实现：没有耗时操作，直接以 null 调用回调
         // 具体的节点需要重写此方法
         if (onComplete != null) onComplete(null);
         // The default completes at once with a null next node, which ends the flow unless a

@@ -187,8 +187,6 @@ public class GameFlowManager : MonoBehaviour
             // Only the first StartNode in the node list is used.
             if (node is StartNode)
             {
-                // A StartNode that is not a GameFlowBaseNode becomes null here, and the flow then
-                // just logs that it has ended.
                 currentNode = node as GameFlowBaseNode;
                 ExecuteCurrentNode();
                 return;

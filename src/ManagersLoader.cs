@@ -11,7 +11,7 @@ public class ManagersLoader : MonoBehaviour
 
     private void Awake()
     {
-        // Check if GameManager exists
+        // Check if GameManager and PhoneCallManager exist
         if (GameManager.Instance == null || PhoneCallManager.Instance == null)
         {
             if (managersPrefab != null)

@@ -124,8 +124,6 @@ public class ReasoningManager : MonoBehaviour
         if (!(node is ClueDataSO) && !(node is InventoryDataSO)) return;
         
         // 严格检查：只有当物品在可用列表中时，才能放入卡槽
-        // 如果物品是通过 TryInvestigate/TryCombine 获得但未手动加入 Pool，这里会失败
-        // 必须在 TryInvestigate/TryCombine 成功后，立即调用 AddNodeToAvailable
         if (node is ClueDataSO clue && !availableNodes.Contains(clue)) return;
         if (node is InventoryDataSO item && !availableInventory.Contains(item)) return;
 

@@ -23,7 +23,7 @@ public class WaitForSceneNode : GameFlowBaseNode
             Debug.Log($"GameFlow: Already in scene {targetScene}, waiting delay...");
             if (GameFlowManager.Instance != null)
             {
-                // Returning false with no GameFlowManager leaves the flow paused for good.
+                // The coroutine goes on after the delay; with no GameFlowManager the flow stays paused.
                 GameFlowManager.Instance.StartCoroutine(WaitAndContinue());
             }
             return false; 

@@ -149,7 +149,7 @@ namespace Game.UI.Layout
         public int GetItemIndexAtPosition(float targetY)
         {
             // 考虑动态间距
-            // index = (-y - topPadding + currentScrollIndex) / (itemHeight + dynamicSpacing)
+            // index = currentScrollIndex + (-y - topPadding - startOffset) / (itemHeight + dynamicSpacing)
             
             float itemTotalHeight = itemHeight + dynamicSpacing;
             // Guards the divide below when item height plus spacing is zero or negative.

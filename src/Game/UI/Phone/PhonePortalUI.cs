@@ -13,7 +13,7 @@ namespace Game.UI.Phone
         [Header("UI References")]
         public Image avatarImage;
         public Text nameText;
-        public Text statusText; // "Connected" or "Ended"
+        public Text statusText; // "Connected" or "Call Ended"
         public Text timerText; // Optional
 
         [Header("Marking Interaction")]
